@@ -234,6 +234,7 @@ namespace TG
         {
             Generator gen = new Generator();
             gen.ReadRequestFromXML("tasksets.xml");
+            Directory.CreateDirectory("Results");
             gen.Generate();
         }
     }
