@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 using RTMultiSim.GA;
-using RTMultiSim.Calc;
 using RTMultiSim.Transactions;
 using RTMultiSim;
 using RTMultiSim.Sim;

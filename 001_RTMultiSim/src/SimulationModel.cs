@@ -786,7 +786,8 @@ namespace RTMultiSim
                         }
                     }
                     aux_load /= tr.Period;
-                    load /= aux_load;
+                    // A core with none of this transaction's tasks adds no load.
+                    if (aux_load > 0) load /= aux_load;
                     sumload += load;
                     cores[i].Add(load);
                     cores[i].Add(aux_load);

@@ -88,8 +88,8 @@ namespace RTMultiSim
         /// Linear search by ID; the first match is returned, or null when none matches. taskID must
         /// not be null.
         /// </summary>
-        private Transactions.Task RetreiveTask(List<Transactions.Task> tasks, string taskID){
-            foreach(Transactions.Task t in tasks){
+        private Tasks.Task RetreiveTask(List<Tasks.Task> tasks, string taskID){
+            foreach(Tasks.Task t in tasks){
                 if (taskID.Equals(t.ID))
                 {
                     return t;
@@ -106,16 +106,15 @@ namespace RTMultiSim
         /// </summary>
         public void ReadTransactionSetFromFile(string filename)
         {
-            List<Transactions.Task> tasks = new List<Transactions.Task>();
+            List<Tasks.Task> tasks = new List<Tasks.Task>();
             Transactions.Transaction tr = null;
             Transactions.TransactionNode trnode = null;
-            Transactions.Task tt = null;
+            Tasks.Task tt = null;
 
             StreamReader sr = File.OpenText(filename);
             string str = sr.ReadLine();
             string[] tokens, tokens1;
             int state = 0;
-            int _procNo = 0;
             // Transaction IDs are "0", "1", ... in file order. Each ID is given when the next
             // transaction starts or reading ends.
             int no = 0; //transaction id, incrementat.
@@ -152,7 +151,7 @@ namespace RTMultiSim
                                 {
 
                                     // A non-numeric field skips the whole task without notice.
-                                    tt = new Transactions.Task(tokens[0].Trim(),
+                                    tt = new Tasks.Task(tokens[0].Trim(),
                                         int.Parse(tokens[1]));
                                     if (tokens.Length > 2)
                                     {

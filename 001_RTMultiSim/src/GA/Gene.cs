@@ -4,7 +4,6 @@ using System.Linq;
 using RTMultiSim.Utils;
 using RTMultiSim.Processes;
 using RTMultiSim.Tasks;
-using RTMultiSim.Calc;
 
 namespace RTMultiSim.GA
 {

@@ -289,8 +289,8 @@ namespace RTMultiSim.GA
 
                 //incrucisari
                 int count = 0;
-                // Example: Size 20, crossover 0.8 gives 8. The elitist step then keeps 20 - 16 = 4
-                // individuals.
+                // Example: Size 20, crossover 0.8 gives 8. The elitist step then keeps the best 20 -
+                // 16 = 4 scored individuals beside the 16 children.
                 int toCreate = (int)((_p.Size * _crossover) / 2);
                 while (count < toCreate)
                 {

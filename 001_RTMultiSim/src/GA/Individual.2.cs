@@ -8,7 +8,7 @@ namespace RTMultiSim.GA
     /// A candidate solution: an ordered list of genes plus its score, where a negative fitness
     /// means it has not been evaluated yet.
     /// </summary>
-    public class Individual
+    public partial class Individual
     {
         private List<Gene> _chromosome;
         private double _fitness;

@@ -4,7 +4,6 @@ using System.Linq;
 using RTMultiSim.Utils;
 using RTMultiSim.Processes;
 using RTMultiSim.Tasks;
-using RTMultiSim.Calc;
 using RTMultiSim.Transactions;
 
 namespace RTMultiSim.GA
@@ -20,10 +19,8 @@ namespace RTMultiSim.GA
         }
     }
 
-    public class Individual
+    public partial class Individual
     {
-        private double fitness;
-        private List<Gene> chromosome;
         private Population _systemState;
 
         public Population systemState
@@ -32,39 +29,8 @@ namespace RTMultiSim.GA
             set { _systemState = value; }
         }
 
-        public double Fitness{
-            get { return fitness; }
-            set { fitness = value; }
-        }
-
-        public List<Gene> Chromosome{
-            get { return chromosome; }
-            set { chromosome = value; }
-        }
-
-        public Individual()
-        {
-            chromosome = new List<Gene>();
-            fitness = 0;
-            _systemState = null;
-        }
-
         public void Reset(){
-            fitness = 0;
-        }
-
-        /// <summary>
-        /// Gene values and domain types are copied into new Gene objects, but each new gene shares
-        /// the original's Domain list. Fitness restarts at 0 and systemState at null.
-        /// </summary>
-        public Individual Copy()
-        {
-            Individual i = new Individual();
-            foreach (Gene g in chromosome)
-            {
-                i.Chromosome.Add(new Gene(g.Value, g.DomainType, g.Domain));
-            }
-            return i;
+            _fitness = 0;
         }
 
         /// <summary>
@@ -82,9 +48,9 @@ namespace RTMultiSim.GA
             if (eq)
             {
                 eq = true;
-                for (int i = 0; eq && i < chromosome.Count; i++)
+                for (int i = 0; eq && i < _chromosome.Count; i++)
                 {
-                    eq = eq && this.chromosome.ElementAt(i).Like(obj.Chromosome.ElementAt(i));
+                    eq = eq && this._chromosome.ElementAt(i).Like(obj.Chromosome.ElementAt(i));
                 }
             }
             return eq;
@@ -92,28 +58,13 @@ namespace RTMultiSim.GA
 
 
         /// <summary>
-        /// Mutates one gene chosen at random.
-        /// </summary>
-        public void Mutation()
-        {
-            Rand r = Rand.GetInstance();
-            int mutIndex = r.Next(0, chromosome.Count);
-            chromosome[mutIndex].Mutation();
-        }
-
-        public void Mutation(int index)
-        {
-            chromosome[index].Mutation();
-        }
-
-        /// <summary>
         /// dist goes to Gene.Mutation1 and must be nonzero for interval genes.
         /// </summary>
         public void Mutation1(int dist)
         {
             Rand r = Rand.GetInstance();
-            int mutIndex = r.Next(0, chromosome.Count);
-            chromosome[mutIndex].Mutation1(dist);
+            int mutIndex = r.Next(0, _chromosome.Count);
+            _chromosome[mutIndex].Mutation1(dist);
         }
     }
 }

@@ -43,6 +43,10 @@ namespace RTMultiSim.GA
             }
         }
 
+        /// <summary>
+        /// Crosses the best scored individual with another scored one, chosen at random, around a
+        /// random cut point, and adds the two unscored children.
+        /// </summary>
         public void Crossover(double rate)
         {
             // The selection below runs only when the draw is at most rate.
@@ -53,13 +57,29 @@ namespace RTMultiSim.GA
                 //selectie
                 int count1, count2;
                 int selparam = 0;
-                Individual toCopy1 = Individuals.OrderBy(x => x.Fitness).First(), toCopy2;
-                
+                List<Individual> scored = Individuals.Where(x => x.Fitness >= 0).OrderBy(x => x.Fitness).ToList();
+                Individual toCopy1 = scored.First(), toCopy2;
+                count1 = scored.Count;
+                if (count1 > 1)
+                    selparam = r.Next(1, count1);
+                toCopy2 = scored[selparam];
+
+                // Genes before the cut come from one parent and the rest from the other.
+                count2 = toCopy1.Chromosome.Count;
+                int cut = r.Next(1, count2);
+                Individual child1 = new Individual(), child2 = new Individual();
+                toCopy1.CopyGenes(child1, 0, cut);
+                toCopy2.CopyGenes(child1, cut, count2);
+                toCopy2.CopyGenes(child2, 0, cut);
+                toCopy1.CopyGenes(child2, cut, count2);
+                Individuals.Add(child1);
+                Individuals.Add(child2);
             }
         }
 
         /// <summary>
-        /// Each individual is mutated independently with probability rate, one gene each.
+        /// Each individual is mutated independently with probability rate, one gene each, and is
+        /// unscored again so that the next simulation pass scores its new genes.
         /// </summary>
         public void Mutation(double rate)
         {
@@ -68,7 +88,10 @@ namespace RTMultiSim.GA
             {
                 gate = this.r.NextDouble();
                 if(gate <= rate)
+                {
                     ind.Mutation();
+                    ind.Fitness = -1;
+                }
             }
         }
 
@@ -121,17 +144,18 @@ namespace RTMultiSim.GA
         }
 
         /// <summary>
-        /// Keeps the numberOfElements lowest-fitness individuals by removing from the end after
-        /// sorting. Zero or a negative count empties the list; a count at or above the current size
-        /// removes nothing.
+        /// Keeps the numberOfElements lowest-fitness scored individuals, and every unscored one, by
+        /// removing from the end after sorting (unscored ones, at -1, sort first).
         /// </summary>
         public void SelectionElitist(int numberOfElements)
         {
             Sort();
             int initNo = Individuals.Count;
-            while(initNo - numberOfElements > 0){
+            int scored = Individuals.Count(x => x.Fitness >= 0);
+            while(scored - numberOfElements > 0){
                 Individuals.RemoveAt(initNo-1);
                 initNo--;
+                scored--;
             } 
         }
         

@@ -22,9 +22,9 @@ namespace RTMultiSim.Schedulers
             queue = q;
             this.nCpus = nCpus;
             this.tasks = tasks;
-            // Must be set before CreateSchedGroups, which calls PartitionTasks and so reads this
-            // field.
-            partitionStrategy = new SimpleAffinityPartitioner();
+            // The model's partitioner. Must be set before CreateSchedGroups, which calls
+            // PartitionTasks and so reads this field.
+            partitionStrategy = p;
             SchedGroups = new List<SchedGroup>();
             CreateSchedGroups(s, groups);
             if (linkGroups) { LinkGroups(); }

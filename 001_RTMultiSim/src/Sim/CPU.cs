@@ -148,6 +148,11 @@ namespace RTMultiSim.Sim
                 }
                 executingThread.Execute(CPUID, clock);
             }
+            // The log records which thread ran at each clock.
+            Pair<Thread, int> entry = new Pair<Thread, int>();
+            entry.First = executingThread;
+            entry.Second = clock;
+            _execLog.Add(entry);
         }
         /// <summary>
         /// Simulate a single no executing clock return

@@ -13,14 +13,4 @@ namespace RTMultiSim.Strategies
     {
         bool Partition(TaskSet ts, List<SchedGroup> sg);
     }
-
-    /// <summary>
-    /// A scheduling policy that says whether it preempts and fills the per-CPU thread queues from
-    /// the process queue.
-    /// </summary>
-    public interface IStrategy
-    {
-        bool IsPreemptive();
-        void ScheduleProcessQueue(ProcessQueue q, int nCpus, List<ThreadQueue> queues, List<int> cpus);
-    }
 }

@@ -1,0 +1,107 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+
+namespace RTMultiSim
+{
+    /// <summary>
+    /// The main window: edits the settings of the simulation model, loads task sets and
+    /// transaction sets into the models, and starts runs by locking a model.
+    /// </summary>
+    public partial class SimParamUI : Form
+    {
+        SimulationModel sm;
+        TransactionSystemModel tsm;
+
+        public SimParamUI(SimulationModel sm, TransactionSystemModel tsm)
+        {
+            InitializeComponent();
+            this.sm = sm;
+            this.tsm = tsm;
+            comboPartitioner.SelectedIndex = 0;
+            // The models raise these on the worker threads of the runs.
+            sm.Locked += (s, e) => ShowStatus("Simulation running");
+            sm.Unlocked += (s, e) => ShowStatus("Simulation ended");
+            tsm.Locked += (s, e) => ShowStatus("Genetic search running");
+            tsm.Unlocked += (s, e) => ShowStatus("Genetic search ended");
+        }
+
+        private void ShowStatus(string text)
+        {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action<string>(ShowStatus), text);
+                return;
+            }
+            labelStatus.Text = text;
+        }
+
+        /// <summary>
+        /// Hands the fields to the simulation model, which ignores them while it is locked.
+        /// </summary>
+        private void ApplySettings()
+        {
+            sm.procNo = (int)numCpus.Value;
+            sm.SetProcGroups(textGroups.Text);
+            sm.SetStrategies(textStrategies.Text);
+            sm.SetPartitioner(comboPartitioner.Text);
+            sm.phases = checkPhases.Checked ? 1 : 0;
+            sm.linkGroups = checkLinkGroups.Checked;
+            sm.writeResults = checkWriteResults.Checked;
+            sm.simTime = (int)numSimTime.Value;
+        }
+
+        private void buttonOpenTasks_Click(object sender, EventArgs e)
+        {
+            if (openTasksDialog.ShowDialog(this) != DialogResult.OK)
+            {
+                return;
+            }
+            string file = openTasksDialog.FileName;
+            // The filter chosen in the dialog says which kind of file it is.
+            switch (openTasksDialog.FilterIndex)
+            {
+                case 1:
+                    sm.ReadTasksFromFileXML(file);
+                    break;
+                case 2:
+                    sm.ReadTasksFromFileCSV(file);
+                    break;
+                default:
+                    sm.ReadATasksFromFileCSV(file);
+                    break;
+            }
+            labelTasks.Text = Path.GetFileName(file) + ": " + sm.ts.Size().ToString() + " tasks";
+        }
+
+        private void buttonCheck_Click(object sender, EventArgs e)
+        {
+            ApplySettings();
+            labelVerdict.Text = sm.CheckSchedulability() ? "Schedulable" : "Not schedulable";
+        }
+
+        private void buttonSimulate_Click(object sender, EventArgs e)
+        {
+            ApplySettings();
+            sm.Type = 0;
+            sm.Lock();
+        }
+
+        private void buttonOpenTransactions_Click(object sender, EventArgs e)
+        {
+            if (openTransactionsDialog.ShowDialog(this) != DialogResult.OK)
+            {
+                return;
+            }
+            tsm.ReadTransactionSetFromFile(openTransactionsDialog.FileName);
+            labelTransactions.Text = Path.GetFileName(openTransactionsDialog.FileName) + ": "
+                + tsm.ts.Size().ToString() + " transactions";
+        }
+
+        private void buttonGenetic_Click(object sender, EventArgs e)
+        {
+            ApplySettings();
+            tsm.Lock();
+        }
+    }
+}
