@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using global::RTMultiSim;
+using global::RTMultiSim.GA;
+using global::RTMultiSim.Tasks;
+using Xunit;
+
+namespace Tests.RTMultiSim
+{
+    public class GeneticSearchTests
+    {
+        // Two CPUs; tasks id,exec,cpus; transactions ;period,deadline with their nodes.
+        const string TransactionFile =
+            "2\n/\nA,2,0,1\nB,3,0,1\nC,2,0,1\nD,1,0,1\n/\n;20,20\nA child B\nB child\n;40,40\nC child D\nD child\n/\nend\n";
+
+        static TransactionSystemModel Load(string dir)
+        {
+            string file = Path.Combine(dir, "transactions.txt");
+            File.WriteAllText(file, TransactionFile);
+            var tsm = new TransactionSystemModel();
+            tsm.ReadTransactionSetFromFile(file);
+            return tsm;
+        }
+
+        static string NewFolder()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "ga-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        [Fact]
+        public void LockingTheTransactionModelRunsEveryGenerationLogsThemAndStoresTheBest()
+        {
+            string dir = NewFolder();
+            var sm = new SimulationModel();
+            TransactionSystemModel tsm = Load(dir);
+            var gaStarter = new GAStarter(sm, tsm);
+            new SimulationStarter(sm, gaStarter);
+            gaStarter.PopulationSize = 6;
+            gaStarter.Iterations = 3;
+            sm.procNo = 2;
+            sm.SetProcGroups("{0}{1}");
+            sm.SetStrategies("EDF EDF");
+            sm.SetPartitioner("Affinity");
+            var done = new ManualResetEventSlim();
+            tsm.Unlocked += (s, e) => done.Set();
+
+            string old = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = dir;
+            try
+            {
+                tsm.Lock();
+                Assert.True(done.Wait(TimeSpan.FromSeconds(120)));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = old;
+            }
+
+            Assert.Equal(2, tsm.procNo);
+            Assert.Equal(6, gaStarter.GA.P.Individuals.Count);
+            string[] log = File.ReadAllLines(Directory.GetFiles(dir, "resultGA*.txt").Single());
+            Assert.Equal(new[] { "Iteratii ramase 3:", "Iteratii ramase 2:", "Iteratii ramase 1:" },
+                log.Where(l => l.StartsWith("Iteratii")));
+            int final = Array.IndexOf(log, "Rezultat final:");
+            // Eight genes (CPU and deadline of four nodes), then the fitness.
+            double[] fitness = log.Skip(final + 1).Take(6).Select(l => double.Parse(l.Split('-').Last())).ToArray();
+            Assert.All(log.Skip(final + 1).Take(6), l => Assert.Equal(9, l.Split('-').Length));
+            Assert.Equal(fitness.OrderBy(f => f), fitness);
+            Assert.All(fitness, f => Assert.True(f >= 0));
+
+            Individual best = gaStarter.GA.P.Individuals.OrderBy(x => x.Fitness).First();
+            Assert.True(best.Fitness < 100);
+            var row = Results.Query("SELECT fitness FROM simulation WHERE description = @p0 ORDER BY id DESC", best.ToString());
+            Assert.Equal(best.Fitness, (double)row.First()[0], 6);
+            Assert.False(sm.IsLocked());
+        }
+
+        static Individual WithGenes(params int[] values)
+        {
+            var ind = new Individual();
+            foreach (int v in values)
+                ind.Chromosome.Add(new Gene(v, 1, new List<int> { 0, 100 }));
+            return ind;
+        }
+
+        [Fact]
+        public void CrossoverMakesTwoUnscoredChildrenFromTheBestAndAnotherScoredParentAroundACut()
+        {
+            var p = new Population(4);
+            Individual best = WithGenes(1, 2, 3, 4, 5), other = WithGenes(11, 12, 13, 14, 15);
+            best.Fitness = 1;
+            other.Fitness = 7;
+            p.Individuals.Add(other);
+            p.Individuals.Add(best);
+            p.Individuals.Add(WithGenes(50, 50, 50, 50, 50)); // unscored, never a parent
+
+            p.Crossover(1.0);
+
+            Assert.Equal(5, p.Individuals.Count);
+            int[] c1 = p.Individuals[3].Chromosome.Select(g => g.Value).ToArray();
+            int[] c2 = p.Individuals[4].Chromosome.Select(g => g.Value).ToArray();
+            Assert.Equal(-1, p.Individuals[3].Fitness);
+            Assert.Equal(-1, p.Individuals[4].Fitness);
+            int cut = c1.TakeWhile(v => v < 10).Count();
+            Assert.InRange(cut, 1, 4);
+            Assert.Equal(new[] { 1, 2, 3, 4, 5 }.Take(cut).Concat(new[] { 11, 12, 13, 14, 15 }.Skip(cut)), c1);
+            Assert.Equal(new[] { 11, 12, 13, 14, 15 }.Take(cut).Concat(new[] { 1, 2, 3, 4, 5 }.Skip(cut)), c2);
+        }
+
+        [Fact]
+        public void ElitistSelectionKeepsTheLowestFitnessBesideTheUnscored()
+        {
+            var p = new Population(4);
+            foreach (double f in new double[] { 5, -1, 1, 9, -1, 3 })
+            {
+                Individual i = WithGenes(1);
+                i.Fitness = f;
+                p.Individuals.Add(i);
+            }
+            p.SelectionElitist(2);
+            Assert.Equal(new double[] { -1, -1, 1, 3 }, p.Individuals.Select(x => x.Fitness));
+        }
+
+        [Fact]
+        public void AChromosomeBecomesPinnedTasksWithItsDeadlinesAndAnEventFromParentToChild()
+        {
+            var sm = new SimulationModel();
+            TransactionSystemModel tsm = Load(NewFolder());
+            // CPU and deadline genes of A, B (first transaction), C, D (second).
+            var ind = new Individual();
+            int[] values = { 1, 5, 0, 17, 0, 30, 1, 39 };
+            for (int i = 0; i < values.Length; i++)
+                ind.Chromosome.Add(i % 2 == 0 ? new Gene(values[i], 0, new List<int> { 0, 1 }) : new Gene(values[i], 1, new List<int> { 0, 100 }));
+
+            sm.TasksFromChromosome(ind, tsm);
+
+            Assert.Equal(4, sm.ts.Size());
+            var tasks = Enumerable.Range(0, 4).Select(i => (PeriodicTask)sm.ts.Get(i)).ToArray();
+            Assert.Equal(new[] { "A", "B", "C", "D" }, tasks.Select(t => t.ID));
+            Assert.Equal(new[] { 1, 0, 0, 1 }, tasks.Select(t => t.CPUAffinity.Single()));
+            Assert.Equal(new[] { 5, 17, 30, 39 }, tasks.Select(t => t.Deadline));
+            Assert.Equal(new[] { 20, 20, 40, 40 }, tasks.Select(t => t.Period));
+            Assert.Equal(new[] { 20, 20, 40, 40 }, tasks.Select(t => t.EndToEndDeadline));
+            // A produces at the end of its execution what B consumes at its start.
+            Assert.Equal(2, tasks[0].Produce.Get(0).First);
+            Assert.Equal(0, tasks[1].Consume.Get(0).First);
+            Assert.True(tasks[0].Produce.Get(0).Second.TheSame(tasks[1].Consume.Get(0).Second));
+            Assert.Equal(0, tasks[0].Consume.Size());
+            Assert.Equal(0, tasks[3].Produce.Size());
+            Assert.Equal(1, tasks[3].Consume.Size());
+        }
+    }
+}
