@@ -39,6 +39,7 @@ namespace RTMultiSim
             this.labelVerdict = new System.Windows.Forms.Label();
             this.labelTransactions = new System.Windows.Forms.Label();
             this.labelStatus = new System.Windows.Forms.Label();
+            this.labelGeneticStatus = new System.Windows.Forms.Label();
             this.openTasksDialog = new System.Windows.Forms.OpenFileDialog();
             this.openTransactionsDialog = new System.Windows.Forms.OpenFileDialog();
             this.SuspendLayout();
@@ -142,12 +143,16 @@ namespace RTMultiSim
             this.labelVerdict.Name = "labelVerdict";
             // labelTransactions
             this.labelTransactions.AutoSize = true;
-            this.labelTransactions.Location = new System.Drawing.Point(170, 289);
+            this.labelTransactions.Location = new System.Drawing.Point(170, 319);
             this.labelTransactions.Name = "labelTransactions";
             // labelStatus
             this.labelStatus.AutoSize = true;
-            this.labelStatus.Location = new System.Drawing.Point(170, 379);
+            this.labelStatus.Location = new System.Drawing.Point(170, 289);
             this.labelStatus.Name = "labelStatus";
+            // labelGeneticStatus
+            this.labelGeneticStatus.AutoSize = true;
+            this.labelGeneticStatus.Location = new System.Drawing.Point(170, 349);
+            this.labelGeneticStatus.Name = "labelGeneticStatus";
             this.numCpus.Minimum = 1;
             this.numCpus.Value = 2;
             this.textGroups.Text = "{0}{1}";
@@ -161,7 +166,7 @@ namespace RTMultiSim
             // openTransactionsDialog
             this.openTransactionsDialog.Filter = "Transaction set (*.txt)|*.txt|All files (*.*)|*.*";
             // SimParamUI
-            this.ClientSize = new System.Drawing.Size(480, 404);
+            this.ClientSize = new System.Drawing.Size(480, 380);
             this.Controls.Add(this.labelCpus);
             this.Controls.Add(this.numCpus);
             this.Controls.Add(this.labelGroups);
@@ -184,6 +189,7 @@ namespace RTMultiSim
             this.Controls.Add(this.labelVerdict);
             this.Controls.Add(this.labelTransactions);
             this.Controls.Add(this.labelStatus);
+            this.Controls.Add(this.labelGeneticStatus);
             this.Name = "SimParamUI";
             this.Text = "RTMultiSim";
             this.ResumeLayout(false);
@@ -214,6 +220,7 @@ namespace RTMultiSim
         private System.Windows.Forms.Label labelVerdict;
         private System.Windows.Forms.Label labelTransactions;
         private System.Windows.Forms.Label labelStatus;
+        private System.Windows.Forms.Label labelGeneticStatus;
         private System.Windows.Forms.OpenFileDialog openTasksDialog;
         private System.Windows.Forms.OpenFileDialog openTransactionsDialog;
     }

@@ -20,20 +20,20 @@ namespace RTMultiSim
             this.tsm = tsm;
             comboPartitioner.SelectedIndex = 0;
             // The models raise these on the worker threads of the runs.
-            sm.Locked += (s, e) => ShowStatus("Simulation running");
-            sm.Unlocked += (s, e) => ShowStatus("Simulation ended");
-            tsm.Locked += (s, e) => ShowStatus("Genetic search running");
-            tsm.Unlocked += (s, e) => ShowStatus("Genetic search ended");
+            sm.Locked += (s, e) => ShowStatus(labelStatus, "Simulation running");
+            sm.Unlocked += (s, e) => ShowStatus(labelStatus, "Simulation ended");
+            tsm.Locked += (s, e) => ShowStatus(labelGeneticStatus, "Genetic search running");
+            tsm.Unlocked += (s, e) => ShowStatus(labelGeneticStatus, "Genetic search ended");
         }
 
-        private void ShowStatus(string text)
+        private void ShowStatus(Label label, string text)
         {
             if (InvokeRequired)
             {
-                BeginInvoke(new Action<string>(ShowStatus), text);
+                BeginInvoke(new Action<Label, string>(ShowStatus), label, text);
                 return;
             }
-            labelStatus.Text = text;
+            label.Text = text;
         }
 
         /// <summary>
