@@ -12,8 +12,7 @@ namespace Tests.RTMultiSim
         [Fact]
         public void LockingTheModelSimulatesEveryXmlFileOfTheFolderIntoTheDatabase()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "batch-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
+            string dir = TempFolder.New("batch");
             File.WriteAllText(Path.Combine(dir, "a.xml"),
                 "<Tasks><Task type=\"periodic\" id=\"1\" C=\"2\" T=\"5\" D=\"5\" />" +
                 "<Task type=\"periodic\" id=\"2\" C=\"3\" T=\"10\" D=\"10\" /></Tasks>");

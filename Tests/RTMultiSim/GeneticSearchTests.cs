@@ -25,17 +25,10 @@ namespace Tests.RTMultiSim
             return tsm;
         }
 
-        static string NewFolder()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "ga-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            return dir;
-        }
-
         [Fact]
         public void LockingTheTransactionModelRunsEveryGenerationLogsThemAndStoresTheBest()
         {
-            string dir = NewFolder();
+            string dir = TempFolder.New("ga");
             var sm = new SimulationModel();
             TransactionSystemModel tsm = Load(dir);
             var gaStarter = new GAStarter(sm, tsm);
@@ -130,7 +123,7 @@ namespace Tests.RTMultiSim
         public void AChromosomeBecomesPinnedTasksWithItsDeadlinesAndAnEventFromParentToChild()
         {
             var sm = new SimulationModel();
-            TransactionSystemModel tsm = Load(NewFolder());
+            TransactionSystemModel tsm = Load(TempFolder.New("ga"));
             // CPU and deadline genes of A, B (first transaction), C, D (second).
             var ind = new Individual();
             int[] values = { 1, 5, 0, 17, 0, 30, 1, 39 };

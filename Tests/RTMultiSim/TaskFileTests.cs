@@ -13,9 +13,7 @@ namespace Tests.RTMultiSim
     {
         static string Write(string name, string text)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "tasks-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            string file = Path.Combine(dir, name);
+            string file = Path.Combine(TempFolder.New("tasks"), name);
             File.WriteAllText(file, text);
             return file;
         }

@@ -13,8 +13,7 @@ namespace Tests.TG
         [Fact]
         public void MainWritesTheRequestedTaskSetsIntoResults()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "tg-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
+            string dir = TempFolder.New("tg");
             File.WriteAllText(Path.Combine(dir, "tasksets.xml"),
                 "<Tasksets><Taskset N=\"3\" U=\"0.6\" LCM=\"240\" SETS=\"2\" /></Tasksets>");
             string old = Environment.CurrentDirectory;
