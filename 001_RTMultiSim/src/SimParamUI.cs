@@ -41,14 +41,28 @@ namespace RTMultiSim
         /// </summary>
         private void ApplySettings()
         {
-            sm.procNo = (int)numCpus.Value;
+            sm.procNo = (int)TypedValue(numCpus);
             sm.SetProcGroups(textGroups.Text);
             sm.SetStrategies(textStrategies.Text);
             sm.SetPartitioner(comboPartitioner.Text);
             sm.phases = checkPhases.Checked ? 1 : 0;
             sm.linkGroups = checkLinkGroups.Checked;
             sm.writeResults = checkWriteResults.Checked;
-            sm.simTime = (int)numSimTime.Value;
+            sm.simTime = (int)TypedValue(numSimTime);
+        }
+
+        /// <summary>
+        /// The number the field shows. Under Mono a click does not always commit a typed number,
+        /// so the text is read here; a field with no number keeps its last value.
+        /// </summary>
+        private static decimal TypedValue(NumericUpDown field)
+        {
+            decimal typed;
+            if (decimal.TryParse(field.Text, out typed))
+            {
+                field.Value = Math.Max(field.Minimum, Math.Min(field.Maximum, typed));
+            }
+            return field.Value;
         }
 
         private void buttonOpenTasks_Click(object sender, EventArgs e)

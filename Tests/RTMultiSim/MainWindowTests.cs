@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using global::RTMultiSim;
@@ -11,6 +12,47 @@ namespace Tests.RTMultiSim
         static T Field<T>(Form form, string name) where T : Control
         {
             return (T)form.Controls.Find(name, true).Single();
+        }
+
+        static void Type(NumericUpDown field, string text)
+        {
+            field.Controls.OfType<TextBox>().Single().Text = text;
+        }
+
+        [Fact]
+        public void NumbersTypedIntoTheFieldsReachTheModelOnEveryClick()
+        {
+            var sm = new SimulationModel();
+            var tsm = new TransactionSystemModel();
+            string dir = TempFolder.New("window");
+            // Utilization 1.0 with a largest task of 0.5: schedulable on 2 CPUs, not on 1.
+            File.WriteAllLines(Path.Combine(dir, "tasks.txt"), new[] { "period,exec", "8,4", "12,3", "24,6" });
+            sm.ReadTasksFromFileCSV(Path.Combine(dir, "tasks.txt"));
+            using (var form = new SimParamUI(sm, tsm))
+            {
+                form.Show();
+                var cpus = Field<NumericUpDown>(form, "numCpus");
+                foreach (var typed in new[] { "1", "2", "1", "2" })
+                {
+                    Type(cpus, typed);
+                    Field<Button>(form, "buttonCheck").PerformClick();
+                    Assert.Equal(int.Parse(typed), sm.procNo);
+                    Assert.Equal(typed == "2" ? "Schedulable" : "Not schedulable", Field<Label>(form, "labelVerdict").Text);
+                }
+
+                var simTime = Field<NumericUpDown>(form, "numSimTime");
+                Type(simTime, "7");
+                Field<Button>(form, "buttonCheck").PerformClick();
+                Type(simTime, "9");
+                Field<Button>(form, "buttonCheck").PerformClick();
+                Assert.Equal(9, sm.simTime);
+
+                // An emptied field keeps the last value it held.
+                Type(cpus, "");
+                Field<Button>(form, "buttonCheck").PerformClick();
+                Assert.Equal(2, sm.procNo);
+            }
+            Directory.Delete(dir, true);
         }
 
         [Fact]
