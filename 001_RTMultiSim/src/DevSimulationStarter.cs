@@ -78,17 +78,17 @@ namespace RTMultiSim
                             }
                             catch (Exception e)
                             {
-                                // A failed simulation leaves the fitness at -1, so the next sort
-                                // puts this individual first.
+                                // A failed simulation leaves the fitness at -1, unscored, so it is
+                                // never taken as the best below.
                                 MessageBox.Show(i.ToString() + " " + e.Message + e.StackTrace);
                             }
                         }
                     }
                         //run for the best solution
-                        GA.Individual best = gas.GA.P.Individuals.OrderBy(x => x.Fitness).First();
-                        // The best one is simulated again with results written only when its
+                        GA.Individual best = gas.GA.P.Individuals.Where(x => x.Fitness >= 0).OrderBy(x => x.Fitness).FirstOrDefault();
+                        // The best scored one is simulated again with results written only when its
                         // fitness is below 100.
-                        if (best.Fitness < 100)
+                        if (best != null && best.Fitness < 100)
                         {
                             model.TasksFromChromosome(best, gas.TSM);
                             int[] per = GetPeriods(gas.TSM.ts);

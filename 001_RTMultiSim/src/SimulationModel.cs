@@ -284,57 +284,63 @@ namespace RTMultiSim
                 int j = 0;
                 int k = -1;
                 StreamReader theLine = File.OpenText(filename);
-                String line = theLine.ReadLine();
-                while (line != null)
+                try
                 {
-
-                    String[] items = line.Split(';');
-
-
-                    if (items[0].StartsWith("P"))
+                    String line = theLine.ReadLine();
+                    while (line != null)
                     {
-                        k++;
-                        if (s != null)
+
+                        String[] items = line.Split(';');
+
+
+                        if (items[0].StartsWith("P"))
                         {
-                            plocals.Add(s);
+                            k++;
+                            if (s != null)
+                            {
+                                plocals.Add(s);
+                            }
+
+                            // Drops the two-character prefix and the trailing ':' to leave only the
+                            // period digits.
+                            line = items[1].Trim().Substring(2);
+                            line = line.TrimEnd(':');
+                            s = new Schedule(int.Parse(line));
                         }
-
-                        // Drops the two-character prefix and the trailing ':' to leave only the
-                        // period digits.
-                        line = items[1].Trim().Substring(2);
-                        line = line.TrimEnd(':');
-                        s = new Schedule(int.Parse(line));
-                    }
-                    if (items[0].StartsWith("t"))
-                    {
-                        j++;
-
-                        int ph = int.Parse(items[1]);
-                        List<Pair<int, int>> Exectemp = new List<Pair<int, int>>();
-                        Pair<int, int> PairTemp = new Pair<int, int>();
-                        PairTemp.First = int.Parse(items[2]);
-                        PairTemp.Second = 1;
-                        Exectemp.Add(PairTemp);
-
-                        t = new PeriodicTask(ph, Exectemp, s.period);
-                        // IDs start at T1 here, while the comma reader starts at T0.
-                        t.ID = "T" + j.ToString();
-                        t.CPUAffinity = new List<int>();
-                        t.CPUAffinity.Add(k);
-
-                        _ts.Add(t);
-                        s.AddTask(t);
-                    }
-                    if (items[0].StartsWith("F"))
-                    {
-                        if (s != null)
+                        if (items[0].StartsWith("t"))
                         {
-                            plocals.Add(s);
+                            j++;
+
+                            int ph = int.Parse(items[1]);
+                            List<Pair<int, int>> Exectemp = new List<Pair<int, int>>();
+                            Pair<int, int> PairTemp = new Pair<int, int>();
+                            PairTemp.First = int.Parse(items[2]);
+                            PairTemp.Second = 1;
+                            Exectemp.Add(PairTemp);
+
+                            t = new PeriodicTask(ph, Exectemp, s.period);
+                            // IDs start at T1 here, while the comma reader starts at T0.
+                            t.ID = "T" + j.ToString();
+                            t.CPUAffinity = new List<int>();
+                            t.CPUAffinity.Add(k);
+
+                            _ts.Add(t);
+                            s.AddTask(t);
                         }
+                        if (items[0].StartsWith("F"))
+                        {
+                            if (s != null)
+                            {
+                                plocals.Add(s);
+                            }
+                        }
+                        line = theLine.ReadLine();
                     }
-                    line = theLine.ReadLine();
                 }
-                theLine.Close();
+                finally
+                {
+                    theLine.Close();
+                }
             }
             
         }      
@@ -468,28 +474,34 @@ namespace RTMultiSim
                 Task temp=null;
 
                 StreamReader theLine = File.OpenText(filename);
-                String line = theLine.ReadLine();
-                int ex = 0, pd = 0;
-
-                while (line != null)
+                try
                 {
-                    String[] items = line.Split(',');
-                    if (!items[0].Equals("") && !items[1].Equals(""))
+                    String line = theLine.ReadLine();
+                    int ex = 0, pd = 0;
+
+                    while (line != null)
                     {
-                        try
+                        String[] items = line.Split(',');
+                        if (!items[0].Equals("") && !items[1].Equals(""))
                         {
-                            pd = int.Parse(items[0]);
-                            ex = int.Parse(items[1]);
+                            try
+                            {
+                                pd = int.Parse(items[0]);
+                                ex = int.Parse(items[1]);
 
 
-                            perio.Add(pd);
-                            exec.Add(ex);
+                                perio.Add(pd);
+                                exec.Add(ex);
+                            }
+                            catch (Exception) { }
                         }
-                        catch (Exception) { }
+                        line = theLine.ReadLine();
                     }
-                    line = theLine.ReadLine();
                 }
-                theLine.Close();
+                finally
+                {
+                    theLine.Close();
+                }
 
                 for (int i = 0; i < perio.Count; i++)
                 {

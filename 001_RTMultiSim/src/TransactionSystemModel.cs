@@ -118,128 +118,136 @@ namespace RTMultiSim
             // Transaction IDs are "0", "1", ... in file order. Each ID is given when the next
             // transaction starts or reading ends.
             int no = 0; //transaction id, incrementat.
-            while (str != null)
+            try
             {
-                if (str.Trim().Equals("/"))
+                while (str != null)
                 {
-                    state++;
-                }
-                else
-                {
-                    if (str.Trim().StartsWith(";"))
+                    if (str.Trim().Equals("/"))
                     {
-                        if (tr != null)
-                        {
-                            tr.ID = no.ToString();
-                            no++;
-                            _ts.Add(tr);
-                        }
-                        string temp = str.Trim().Substring(1);
-                        tokens = temp.Split(',');
-                        tr = new Transactions.Transaction(int.Parse(tokens[0]), int.Parse(tokens[1]));
+                        state++;
                     }
                     else
                     {
-                        if (state == 1)
-                        {
-                            tokens = str.Split(',');
-                            // tokens[1] is read outside the try, so a task line without a comma
-                            // throws out of this method.
-                            if (!tokens[0].Equals("") && !tokens[1].Equals(""))
-                            {
-                                try
-                                {
-
-                                    // A non-numeric field skips the whole task without notice.
-                                    tt = new Tasks.Task(tokens[0].Trim(),
-                                        int.Parse(tokens[1]));
-                                    if (tokens.Length > 2)
-                                    {
-                                        for (int i = 2; i < tokens.Length; i++)
-                                        {
-                                                tt.AddCPU(int.Parse(tokens[i].Trim()));
-                                        }
-                                    }
-                                    tasks.Add(tt);
-                                }
-                                catch (Exception aa)
-                                {
-
-                                }
-                            }
-                        }
-
-                        if (state == 2)
-                        {
-                            tokens = str.Split(' ');
-                            // Tokens are split on single spaces, so the child list must contain no
-                            // spaces. Child IDs that name no section-1 task are skipped. A node
-                            // line before any ";" line fails inside the try and is only printed.
-                            if (!tokens[0].Equals("") && tokens[1].Trim().ToLower().Equals("child"))
-                            {
-                                try
-                                {
-                                    tt = RetreiveTask(tasks, tokens[0].Trim());
-                                    if (tt != null)
-                                    {
-                                        trnode = new Transactions.TransactionNode(tt);
-                                        tr.AddNode(trnode);
-                                    }
-                                    if (tokens.Length > 2)
-                                    {
-                                        tokens1 = tokens[2].Split(',');
-                                        foreach (string t in tokens1)
-                                        {
-                                            tt = RetreiveTask(tasks, t.Trim());
-                                            if (tt != null && trnode != null)
-                                            {
-                                                trnode.AddChild(tt);  
-                                            }
-                                        }
-                                    }
-                                }
-                                catch (Exception aa)
-                                {
-                                    System.Console.WriteLine(aa.Message);
-                                }
-                            }
-                        }
-
-                        // Non-numeric lines are ignored, and the last number read wins.
-                        if (state == 0)
-                        {
-                            if (!str.Trim().Equals(""))
-                            {
-                                try
-                                {
-                                    _procNo = int.Parse(str);
-                                }
-                                catch (Exception e)
-                                {
-                                }
-                            }
-                        }
-
-                        // The transaction is set to null after adding, so it is not added again
-                        // after the loop. Closing the reader a second time after the loop has no
-                        // further effect.
-                        if (state == 3)
+                        if (str.Trim().StartsWith(";"))
                         {
                             if (tr != null)
                             {
                                 tr.ID = no.ToString();
+                                no++;
                                 _ts.Add(tr);
-                                tr = null;
                             }
-                            sr.Close();
-                            break;
+                            string temp = str.Trim().Substring(1);
+                            tokens = temp.Split(',');
+                            tr = new Transactions.Transaction(int.Parse(tokens[0]), int.Parse(tokens[1]));
+                        }
+                        else
+                        {
+                            if (state == 1)
+                            {
+                                tokens = str.Split(',');
+                                // tokens[1] is read outside the try, so a task line without a comma
+                                // throws out of this method.
+                                if (!tokens[0].Equals("") && !tokens[1].Equals(""))
+                                {
+                                    try
+                                    {
+
+                                        // A non-numeric field skips the whole task without notice.
+                                        tt = new Tasks.Task(tokens[0].Trim(),
+                                            int.Parse(tokens[1]));
+                                        if (tokens.Length > 2)
+                                        {
+                                            for (int i = 2; i < tokens.Length; i++)
+                                            {
+                                                    tt.AddCPU(int.Parse(tokens[i].Trim()));
+                                            }
+                                        }
+                                        tasks.Add(tt);
+                                    }
+                                    catch (Exception aa)
+                                    {
+
+                                    }
+                                }
+                            }
+
+                            if (state == 2)
+                            {
+                                tokens = str.Split(' ');
+                                // Tokens are split on single spaces, so the child list must contain no
+                                // spaces. Child IDs that name no section-1 task are skipped; a line with
+                                // no space, or whose node names no such task, adds nothing. A node line
+                                // before any ";" line fails inside the try and is only printed.
+                                if (!tokens[0].Equals("") && tokens.Length > 1 && tokens[1].Trim().ToLower().Equals("child"))
+                                {
+                                    try
+                                    {
+                                        tt = RetreiveTask(tasks, tokens[0].Trim());
+                                        trnode = null;
+                                        if (tt != null)
+                                        {
+                                            trnode = new Transactions.TransactionNode(tt);
+                                            tr.AddNode(trnode);
+                                        }
+                                        if (tokens.Length > 2)
+                                        {
+                                            tokens1 = tokens[2].Split(',');
+                                            foreach (string t in tokens1)
+                                            {
+                                                tt = RetreiveTask(tasks, t.Trim());
+                                                if (tt != null && trnode != null)
+                                                {
+                                                    trnode.AddChild(tt);  
+                                                }
+                                            }
+                                        }
+                                    }
+                                    catch (Exception aa)
+                                    {
+                                        System.Console.WriteLine(aa.Message);
+                                    }
+                                }
+                            }
+
+                            // Non-numeric lines are ignored, and the last number read wins.
+                            if (state == 0)
+                            {
+                                if (!str.Trim().Equals(""))
+                                {
+                                    try
+                                    {
+                                        _procNo = int.Parse(str);
+                                    }
+                                    catch (Exception e)
+                                    {
+                                    }
+                                }
+                            }
+
+                            // The transaction is set to null after adding, so it is not added again
+                            // after the loop. Closing the reader a second time after the loop has no
+                            // further effect.
+                            if (state == 3)
+                            {
+                                if (tr != null)
+                                {
+                                    tr.ID = no.ToString();
+                                    _ts.Add(tr);
+                                    tr = null;
+                                }
+                                sr.Close();
+                                break;
+                            }
                         }
                     }
-                }
 
-                str = sr.ReadLine();
-            }//while
-            sr.Close();
+                    str = sr.ReadLine();
+                }//while
+            }
+            finally
+            {
+                sr.Close();
+            }
             // Covers files that end without a section-3 line.
             if (tr != null)
             {

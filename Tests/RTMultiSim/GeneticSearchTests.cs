@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Windows.Forms;
 using global::RTMultiSim;
 using global::RTMultiSim.GA;
 using global::RTMultiSim.Tasks;
@@ -16,10 +17,10 @@ namespace Tests.RTMultiSim
         const string TransactionFile =
             "2\n/\nA,2,0,1\nB,3,0,1\nC,2,0,1\nD,1,0,1\n/\n;20,20\nA child B\nB child\n;40,40\nC child D\nD child\n/\nend\n";
 
-        static TransactionSystemModel Load(string dir)
+        static TransactionSystemModel Load(string dir, string text = TransactionFile)
         {
             string file = Path.Combine(dir, "transactions.txt");
-            File.WriteAllText(file, TransactionFile);
+            File.WriteAllText(file, text);
             var tsm = new TransactionSystemModel();
             tsm.ReadTransactionSetFromFile(file);
             return tsm;
@@ -71,6 +72,71 @@ namespace Tests.RTMultiSim
             var row = Results.Query("SELECT fitness FROM simulation WHERE description = @p0 ORDER BY id DESC", best.ToString());
             Assert.Equal(best.Fitness, (double)row.First()[0], 6);
             Assert.False(sm.IsLocked());
+        }
+
+        [Fact]
+        public void AnIndividualWhoseSimulationFailsIsNeverTakenAsTheBest()
+        {
+            // The file allows A on CPU 2, which the two simulated CPUs lack: an individual that
+            // puts A there cannot be partitioned and its simulation fails. The seeded ones put
+            // it on CPU 0.
+            string dir = TempFolder.New("ga");
+            var sm = new SimulationModel();
+            TransactionSystemModel tsm = Load(dir, "3\n/\nA,2,0,2\n/\n;20,20\nA child\n/\nend\n");
+            var gaStarter = new GAStarter(sm, tsm);
+            new SimulationStarter(sm, gaStarter);
+            gaStarter.PopulationSize = 12;
+            gaStarter.Iterations = 0;
+            sm.procNo = 2;
+            sm.SetProcGroups("{0}{1}");
+            sm.SetStrategies("RM RM");
+            sm.SetPartitioner("Affinity");
+            object lastId = Results.Query("SELECT COALESCE(MAX(id), 0) FROM simulation")[0][0];
+            var done = new ManualResetEventSlim();
+            tsm.Unlocked += (s, e) => done.Set();
+
+            string old = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = dir;
+            try
+            {
+                tsm.Lock();
+                // Each failed simulation shows its error in a message box, closed here.
+                for (int waited = 0; !done.Wait(100); waited += 100)
+                {
+                    Assert.True(waited < 120000);
+                    foreach (Form box in Application.OpenForms.Cast<Form>().ToArray())
+                        box.BeginInvoke(new Action(box.Close));
+                }
+            }
+            finally
+            {
+                Environment.CurrentDirectory = old;
+            }
+
+            Individual best = gaStarter.GA.P.Individuals.Where(x => x.Fitness >= 0).OrderBy(x => x.Fitness).First();
+            var row = Results.Query("SELECT fitness FROM simulation WHERE description = @p0 AND id > @p1", best.ToString(), lastId);
+            Assert.Equal(best.Fitness, (double)Assert.Single(row)[0], 6);
+        }
+
+        [Fact]
+        public void TheSecondSeededIndividualMovesATaskOffACpuItWouldOverload()
+        {
+            // Loads 0.6, 0.3 and 0.6, each allowed on both CPUs: round robin gives CPUs 0, 1, 0,
+            // but CPU 0 already holds 0.6, so the third task goes to CPU 1.
+            TransactionSystemModel tsm = Load(TempFolder.New("ga"),
+                "2\n/\nA,6,0,1\nB,3,0,1\nC,6,0,1\n/\n;10,10\nA child\n;10,10\nB child\n;10,10\nC child\n/\nend\n");
+            var ga = new GeneticAlg(tsm, 2, 0.8, 0.1, 1);
+            Assert.Equal(new[] { 0, 1, 0 }, ga.P.Individuals[0].Chromosome.Where((g, i) => i % 2 == 0).Select(g => g.Value));
+            Assert.Equal(new[] { 0, 1, 1 }, ga.P.Individuals[1].Chromosome.Where((g, i) => i % 2 == 0).Select(g => g.Value));
+        }
+
+        [Fact]
+        public void ANodeLineNamingNoTaskLeavesThePreviousNodeAlone()
+        {
+            TransactionSystemModel tsm = Load(TempFolder.New("ga"),
+                "2\n/\nA,2,0,1\nB,3,0,1\n/\n;20,20\nA child B\nX child A\nB child\n/\nend\n");
+            Assert.Equal(2, tsm.ts.Get(0).Size());
+            Assert.Equal(new[] { "B" }, tsm.ts.Get(0).GetNode(0).Children().Select(t => t.ID));
         }
 
         static Individual WithGenes(params int[] values)

@@ -70,6 +70,15 @@ namespace Tests.RTMultiSim
         }
 
         [Fact]
+        public void AJobIsNotReleasedBeforeItsTasksPhase()
+        {
+            // Phase 7, period 5: the first job is released at 7 and runs in the tick to 8.
+            Simulator sim = Run("RM", "{0}", 1, "Load", 10, false, Task("S", 1, 5, 5, phase: 7));
+            Assert.Null(At(sim, 0, 3));
+            Assert.Equal("S", At(sim, 0, 8));
+        }
+
+        [Fact]
         public void TheChosenPartitionerPlacesTasksOrRefusesTheSet()
         {
             // The affinity partitioner follows the pinned CPU, the load partitioner does not.
@@ -85,16 +94,23 @@ namespace Tests.RTMultiSim
             Assert.Equal("Could not partition task set", e.Message);
         }
 
-        [Fact]
-        public void AConsumerWaitsForItsProducersEvent()
+        [Theory]
+        [InlineData("EDF EDF", 1)]
+        // The consumer's group holds no job that can run while it waits.
+        [InlineData("LSF LSF", 1)]
+        [InlineData("EDF EDF", 2)]
+        public void AConsumerWaitsForItsProducersEvents(string strategies, int events)
         {
             Task producer = Task("P", 2, 10, 10), consumer = Task("C", 1, 10, 10);
             producer.CPUAffinity.Add(0);
             consumer.CPUAffinity.Add(1);
-            var ev = new Event(1, "d");
-            producer.Produce.AddEvent(ev, 2);
-            consumer.Consume.AddEvent(ev, 0);
-            Simulator sim = Run("EDF EDF", "{0}{1}", 2, "Affinity", 4, false, producer, consumer);
+            for (int id = 1; id <= events; id++)
+            {
+                var ev = new Event(id, "d");
+                producer.Produce.AddEvent(ev, 2);
+                consumer.Consume.AddEvent(ev, 0);
+            }
+            Simulator sim = Run(strategies, "{0}{1}", 2, "Affinity", 4, false, producer, consumer);
             Assert.Null(At(sim, 1, 1));
             Assert.Null(At(sim, 1, 2));
             Assert.Equal("C", At(sim, 1, 3));

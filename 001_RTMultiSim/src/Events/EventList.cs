@@ -121,9 +121,9 @@ namespace RTMultiSim.Events
                      p = e.Get(i);i++;
                     // An empty list stops at once with 0 matches.
                     if (_events.Count == 0) return 0;
-                    // When an event has no match, First() throws and the catch returns the count
-                    // so far, so later events in e are never counted.
-                    p = _events.Where(x => p.Second.TheSame(x.Second)).First();
+                    // An event with no match gives null and is not counted; later events in e
+                    // still are.
+                    p = _events.Where(x => p.Second.TheSame(x.Second)).FirstOrDefault();
                     if (p != null)
                     {
                         r++;

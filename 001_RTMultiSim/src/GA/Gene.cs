@@ -115,9 +115,10 @@ namespace RTMultiSim.GA
                     proc = 1;
                 // Example: domain [0, 100], dist 10 gives proc 10. With value 50, the draw starts
                 // at 50 with 70 as the limit, and subtracting 10 lands the result near 40 to 60.
+                // The limit is capped so that the result stays at most domain[1].
                 int left = _value + 2 * proc;
-                if (left > _domain[1])
-                    left = _domain[1];
+                if (left - proc > _domain[1])
+                    left = _domain[1] + proc;
                 index = rand.Next(_value, left+1);
                 if (index - proc < _domain[0])
                     _value = _domain[0];

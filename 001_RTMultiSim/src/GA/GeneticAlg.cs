@@ -188,6 +188,7 @@ namespace RTMultiSim.GA
                         }
 
                         g = new Gene(node.task.CPUAffinity[lastCPU], 0, node.task.CPUAffinity);
+                        utilization[node.task.CPUAffinity[lastCPU]] = utilization[node.task.CPUAffinity[lastCPU]] + node.task.Utilization;
 
                     }
                     c.Chromosome.Add(g);

@@ -36,11 +36,11 @@ namespace RTMultiSim.Sim
                 // release here.
                 if (t.GetType().ToString().Equals("RTMultiSim.Tasks.PeriodicTask"))
                 {
-                    // A release happens when time - Phase is a multiple of Period. Example: Phase
-                    // 5, Period 20 releases at 5, 25, 45. Generate must run for every time unit,
-                    // or releases at skipped times are lost. A Period of 0 throws.
+                    // A release happens from Phase on when time - Phase is a multiple of Period.
+                    // Example: Phase 5, Period 20 releases at 5, 25, 45. Generate must run for every
+                    // time unit, or releases at skipped times are lost. A Period of 0 throws.
                     int k = (time - ((PeriodicTask)t).Phase) % ((PeriodicTask)t).Period;
-                    if (k == 0)
+                    if (k == 0 && time >= ((PeriodicTask)t).Phase)
                     {
                         //task is to be instantiated at this moment.
                         Process p = new Process(_processID, (PeriodicTask)t, time);

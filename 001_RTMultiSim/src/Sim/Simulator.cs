@@ -108,7 +108,7 @@ namespace RTMultiSim.Sim
                 // list stays bounded; the genetic score needs the whole run, so it keeps them all.
                 if (!isGenetic)
                 {
-                    if (ExecutedProcesses.Count == 1000)
+                    if (ExecutedProcesses.Count >= 1000)
                     {
                         ClearExecutedProcesses();
                         
@@ -143,12 +143,12 @@ namespace RTMultiSim.Sim
                 int i;
 
                 // Each event the first thread consumes is checked; if events are missing it is
-                // blocked and may be added to blocked once per check.
+                // blocked and added to blocked once.
                 foreach (Process p in queue)
                 {
                     if (p.CurrentThreads[0].Consume.Size() > 0)
                         for (i=0;i<p.CurrentThreads[0].Consume.Size();i++){
-                            if (events.Probe(p.CurrentThreads[0].Consume.GetEventsForNow(0)) < 1)
+                            if (!p.CurrentThreads[0].State.IsBlocked() && events.Probe(p.CurrentThreads[0].Consume.GetEventsForNow(0)) < 1)
                             {
                                 p.CurrentThreads[0].State.SetBlocked();
                                 blocked.Add(p.CurrentThreads[0]);

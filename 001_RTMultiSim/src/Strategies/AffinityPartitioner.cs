@@ -44,12 +44,11 @@ namespace RTMultiSim.Strategies
             //2.Not all threads can execute on all cpus.
             Task t = null;
             int count = 0;
-            do
+            while (tasks.Count > 0)
             {
                 // The second OrderBy becomes the primary key, and because OrderBy is stable, ties
                 // keep the descending-utilization order. The pick is therefore the smallest
-                // affinity, then the largest utilization. With more than one group, an empty task
-                // list makes First throw.
+                // affinity, then the largest utilization.
                 count = tasks.Count;
                 //Find the threads with the currently smallest affinity and largest utilization.
                 t = tasks.OrderByDescending(x => x.Utilization).OrderBy(x => x.CPUAffinity.Count).First();
@@ -123,8 +122,7 @@ namespace RTMultiSim.Strategies
                 {//t wasnt found
                     return false;
                 }
-            }//do
-            while (tasks.Count > 0);
+            }//while
 
             isSched = true;
 

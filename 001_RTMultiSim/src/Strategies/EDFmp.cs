@@ -68,7 +68,6 @@ namespace RTMultiSim.Strategies
             i = 0;
             while (i < nCpus)
             {
-                if (rt.Count == 0) { return; }
                 // A queued thread not among the chosen ones is preempted; one that was chosen
                 // stays and leaves rt.
                 if (queues[i].Count > 0)
@@ -85,11 +84,12 @@ namespace RTMultiSim.Strategies
             i = 0;
 
             int tempSize = rt.Count;
+            List<Thread> pending = rt.ToList();
             for (int k = 0; k < tempSize; k++)
             {
 
                 if (rt.Count == 0) { return; }
-                t = rt.First<Thread>();
+                t = pending[k];
                 // Putting a thread back on its previous CPU avoids a migration; cpus maps queue
                 // index to CPU ID.
                 if (cpus.Contains(t.PrevCPU))

@@ -76,6 +76,8 @@ namespace RTMultiSim.Strategies
                     }
                     catch (System.Exception e2)
                     {
+                        // No process has a ready or running thread left to pick.
+                        break;
                     }
                     t = p.CurrentThreads.FirstOrDefault(x => x.State.IsRunning());
                     if (t == null)
@@ -99,9 +101,6 @@ namespace RTMultiSim.Strategies
             while(cpu < nCpus){
                 // A CPU whose head thread was picked again keeps it, and that thread leaves the
                 // pending set. Any other head is removed, which frees the CPU for the next pass.
-                if (isSelectedThreads.Count == 0)
-                    return;
-
                 if(queues[cpu].Count > 0){
                     t = queues[cpu][0];
                     if(isSelectedThreads.Contains(t)){
@@ -117,15 +116,15 @@ namespace RTMultiSim.Strategies
             /*Assign threads at each CPU queue*/
             cpu = 0;
             // Each empty CPU queue gets a pending thread whose affinity contains that CPU, or the
-            // first pending one when none does. cpu here is the position 0..nCpus-1 and is
-            // compared directly with the affinity entries.
+            // first pending one when none does. cpu here is the position 0..nCpus-1, and cpus
+            // maps it to the CPU ID that the affinity entries hold.
             while(cpu < nCpus){
                 if(queues[cpu].Count == 0){
                     if (isSelectedThreads.Count == 0)
                         return;
                     try
                     {
-                        t = isSelectedThreads.Where(x => x.CPUAffinity.Contains(cpu)).First();
+                        t = isSelectedThreads.Where(x => x.CPUAffinity.Contains(cpus[cpu])).First();
                     }
                     catch
                     {

@@ -86,14 +86,11 @@ namespace RTMultiSim.Strategies
             }
 
             //for each CPU and queue, look at currently running thread. 
-            //no more queues or threads, return
             i = 0;
-            // Returns early once the work queue is empty, so CPU queues further along keep their
-            // heads unchecked.
+            // Every CPU queue is checked, even once the work queue is empty, so no head that was
+            // not chosen keeps its CPU.
             while (i < nCpus)
             {
-                if (ready.Count == 0)
-                    return;
                 if (queues[i].Count > 0)
                 {
                     t = queues[i][0];

@@ -65,11 +65,12 @@ namespace RTMultiSim.Strategies
                         cpu_util[pos.Last()] = cpu_util[pos.Last()] + mu;
                         
                         p++;
-                        while (cpu >= p)
+                        // Each further thread takes the least-loaded CPU the task does not hold yet.
+                        while (cpu >= p && p <= cpus)
                         {
-                            probe = cpu_util.Min();
+                            probe = cpu_util.Where((u, i) => !pos.Contains(i)).Min();
                             mu = sel.ComputeParallelUtilization(p);
-                            pos.Add(cpu_util.IndexOf(probe));
+                            pos.Add(Enumerable.Range(0, cpus).First(i => cpu_util[i] == probe && !pos.Contains(i)));
                             sel.CPUAffinity.Add(pos.Last());
                             cpu_util[pos.Last()] = cpu_util[pos.Last()] + mu;
                             p++;
