@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Linq;
 using System.IO;
+using System.Globalization;
 
 namespace TG
 {
@@ -35,9 +36,11 @@ namespace TG
         protected int _LCM;
         protected int _sets;
         protected List<Task> _tasks;
+        protected Random _rnd;
 
         public Generator()
         {
+            _rnd = new Random();
             _taskNo = 2;
             _U = 0.6;
             _LCM = 250;
@@ -55,7 +58,7 @@ namespace TG
             foreach (var c in set)
             {
                 _taskNo = int.Parse(c.n);
-                _U = Double.Parse(c.u);
+                _U = Double.Parse(c.u, CultureInfo.InvariantCulture);
                 _LCM = int.Parse(c.p);
                 _sets = int.Parse(c.nr);
             }
@@ -63,7 +66,7 @@ namespace TG
 
         public void Generate()
         {
-            Random rnd = new Random();
+            Random rnd = _rnd;
             double totU = 0;
             int taskNo = _taskNo;
             int C, D, p;
@@ -146,7 +149,7 @@ namespace TG
                     reportNode.SetAttribute("D", pt.D.ToString());
                     totU += (double)pt.C / (double)pt.D;
                 }
-                saveReport.SetAttribute("U", totU.ToString());
+                saveReport.SetAttribute("U", totU.ToString(CultureInfo.InvariantCulture));
                 // The file name repeats the set index twice; any '.' or ',' in U becomes '_' so
                 // the decimal separator of the culture does not matter.
                 StreamWriter sw = new StreamWriter("Results/tasks" + i.ToString() + "-" + taskNo.ToString() + "t-" + i.ToString() + "-" + U.ToString().Replace('.', '_').Replace(',', '_') + ".xml");
@@ -167,16 +170,15 @@ namespace TG
         {
             Double utU, utL, u1;
             int id1, id2;
-            // A second Random made at nearly the same time as the one in Generate can share its
-            // seed, so both may yield the same sequence.
-            Random rn = new Random();
-            for (int id = 0; id < n * n * n * n; id++)
+            // The generator's one Random, so repeated calls do not repeat a sequence.
+            Random rn = _rnd;
+            // A single task has no partner to trade with and keeps its share.
+            for (int id = 0; n > 1 && id < n * n * n * n; id++)
             {
                 u1 = rn.Next(1000, ur);
                 u1 /= 1000000;
                 id1 = rn.Next(0, n);
                 id2 = rn.Next(0, n);
-                // Needs n of at least 2, otherwise this loop never ends.
                 while (id1 == id2)
                 {
                     id2 = rn.Next(0, n);
