@@ -26,19 +26,21 @@ namespace Tests.RTMultiSim
             return tsm;
         }
 
-        [Fact]
-        public void LockingTheTransactionModelRunsEveryGenerationLogsThemAndStoresTheBest()
+        /// <summary>
+        /// Locks the transaction model as the window does, on two CPUs in groups {0}{1} with the
+        /// affinity partitioner, and waits in dir for the search to end. Each failed simulation
+        /// shows its error in a message box, closed here.
+        /// </summary>
+        static GAStarter Search(string dir, TransactionSystemModel tsm, int size, int iterations, string strategies)
         {
-            string dir = TempFolder.New("ga");
             var sm = new SimulationModel();
-            TransactionSystemModel tsm = Load(dir);
             var gaStarter = new GAStarter(sm, tsm);
             new SimulationStarter(sm, gaStarter);
-            gaStarter.PopulationSize = 6;
-            gaStarter.Iterations = 3;
+            gaStarter.PopulationSize = size;
+            gaStarter.Iterations = iterations;
             sm.procNo = 2;
             sm.SetProcGroups("{0}{1}");
-            sm.SetStrategies("EDF EDF");
+            sm.SetStrategies(strategies);
             sm.SetPartitioner("Affinity");
             var done = new ManualResetEventSlim();
             tsm.Unlocked += (s, e) => done.Set();
@@ -48,12 +50,27 @@ namespace Tests.RTMultiSim
             try
             {
                 tsm.Lock();
-                Assert.True(done.Wait(TimeSpan.FromSeconds(120)));
+                for (int waited = 0; !done.Wait(100); waited += 100)
+                {
+                    Assert.True(waited < 120000);
+                    foreach (Form box in Application.OpenForms.Cast<Form>().ToArray())
+                        box.BeginInvoke(new Action(box.Close));
+                }
             }
             finally
             {
                 Environment.CurrentDirectory = old;
             }
+            Assert.False(sm.IsLocked());
+            return gaStarter;
+        }
+
+        [Fact]
+        public void LockingTheTransactionModelRunsEveryGenerationLogsThemAndStoresTheBest()
+        {
+            string dir = TempFolder.New("ga");
+            TransactionSystemModel tsm = Load(dir);
+            GAStarter gaStarter = Search(dir, tsm, 6, 3, "EDF EDF");
 
             Assert.Equal(2, tsm.procNo);
             Assert.Equal(6, gaStarter.GA.P.Individuals.Count);
@@ -71,7 +88,6 @@ namespace Tests.RTMultiSim
             Assert.True(best.Fitness < 100);
             var row = Results.Query("SELECT fitness FROM simulation WHERE description = @p0 ORDER BY id DESC", best.ToString());
             Assert.Equal(best.Fitness, (double)row.First()[0], 6);
-            Assert.False(sm.IsLocked());
         }
 
         [Fact]
@@ -81,37 +97,9 @@ namespace Tests.RTMultiSim
             // puts A there cannot be partitioned and its simulation fails. The seeded ones put
             // it on CPU 0.
             string dir = TempFolder.New("ga");
-            var sm = new SimulationModel();
             TransactionSystemModel tsm = Load(dir, "3\n/\nA,2,0,2\n/\n;20,20\nA child\n/\nend\n");
-            var gaStarter = new GAStarter(sm, tsm);
-            new SimulationStarter(sm, gaStarter);
-            gaStarter.PopulationSize = 12;
-            gaStarter.Iterations = 0;
-            sm.procNo = 2;
-            sm.SetProcGroups("{0}{1}");
-            sm.SetStrategies("RM RM");
-            sm.SetPartitioner("Affinity");
             object lastId = Results.Query("SELECT COALESCE(MAX(id), 0) FROM simulation")[0][0];
-            var done = new ManualResetEventSlim();
-            tsm.Unlocked += (s, e) => done.Set();
-
-            string old = Environment.CurrentDirectory;
-            Environment.CurrentDirectory = dir;
-            try
-            {
-                tsm.Lock();
-                // Each failed simulation shows its error in a message box, closed here.
-                for (int waited = 0; !done.Wait(100); waited += 100)
-                {
-                    Assert.True(waited < 120000);
-                    foreach (Form box in Application.OpenForms.Cast<Form>().ToArray())
-                        box.BeginInvoke(new Action(box.Close));
-                }
-            }
-            finally
-            {
-                Environment.CurrentDirectory = old;
-            }
+            GAStarter gaStarter = Search(dir, tsm, 12, 0, "RM RM");
 
             Individual best = gaStarter.GA.P.Individuals.Where(x => x.Fitness >= 0).OrderBy(x => x.Fitness).First();
             var row = Results.Query("SELECT fitness FROM simulation WHERE description = @p0 AND id > @p1", best.ToString(), lastId);
