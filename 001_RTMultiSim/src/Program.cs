@@ -21,7 +21,7 @@ namespace RTMultiSim
 
             TransactionSystemModel tsm = new TransactionSystemModel();
             GAStarter gaStarter = new GAStarter(sm, tsm);
-            SimulationStarter ssgaStarter = new SimulationStarter(sm, gaStarter);
+            SimulationStarter simulationStarter = new SimulationStarter(sm, gaStarter);
 
             // Both calls have to come before the first window is created.
             Application.EnableVisualStyles();

@@ -283,10 +283,10 @@ namespace RTMultiSim
 
                 int j = 0;
                 int k = -1;
-                StreamReader theLine = File.OpenText(filename);
+                StreamReader reader = File.OpenText(filename);
                 try
                 {
-                    String line = theLine.ReadLine();
+                    String line = reader.ReadLine();
                     while (line != null)
                     {
 
@@ -334,12 +334,12 @@ namespace RTMultiSim
                                 plocals.Add(s);
                             }
                         }
-                        line = theLine.ReadLine();
+                        line = reader.ReadLine();
                     }
                 }
                 finally
                 {
-                    theLine.Close();
+                    reader.Close();
                 }
             }
             
@@ -473,10 +473,10 @@ namespace RTMultiSim
                 Random rand = new Random();
                 Task temp=null;
 
-                StreamReader theLine = File.OpenText(filename);
+                StreamReader reader = File.OpenText(filename);
                 try
                 {
-                    String line = theLine.ReadLine();
+                    String line = reader.ReadLine();
                     int ex = 0, pd = 0;
 
                     while (line != null)
@@ -495,12 +495,12 @@ namespace RTMultiSim
                             }
                             catch (Exception) { }
                         }
-                        line = theLine.ReadLine();
+                        line = reader.ReadLine();
                     }
                 }
                 finally
                 {
-                    theLine.Close();
+                    reader.Close();
                 }
 
                 for (int i = 0; i < perio.Count; i++)

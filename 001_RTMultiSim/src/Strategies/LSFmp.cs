@@ -33,7 +33,7 @@ namespace RTMultiSim.Strategies
         {
             // 1. Calcul prioritati.
 
-            ThreadQueue isSelectedThreads = new ThreadQueue();
+            ThreadQueue selectedThreads = new ThreadQueue();
             /*Alloc queue for each cpu*/
             int cpu = 0;
 
@@ -86,7 +86,7 @@ namespace RTMultiSim.Strategies
                     }
 
                     if(t != null){
-                        isSelectedThreads.Add(t);
+                        selectedThreads.Add(t);
                         t.State.SetScheduled();
                     }
                      
@@ -103,8 +103,8 @@ namespace RTMultiSim.Strategies
                 // pending set. Any other head is removed, which frees the CPU for the next pass.
                 if(queues[cpu].Count > 0){
                     t = queues[cpu][0];
-                    if(isSelectedThreads.Contains(t)){
-                        isSelectedThreads.Remove(t);
+                    if(selectedThreads.Contains(t)){
+                        selectedThreads.Remove(t);
                     }
                     else{
                         queues[cpu].RemoveAt(0);
@@ -120,18 +120,18 @@ namespace RTMultiSim.Strategies
             // maps it to the CPU ID that the affinity entries hold.
             while(cpu < nCpus){
                 if(queues[cpu].Count == 0){
-                    if (isSelectedThreads.Count == 0)
+                    if (selectedThreads.Count == 0)
                         return;
                     try
                     {
-                        t = isSelectedThreads.Where(x => x.CPUAffinity.Contains(cpus[cpu])).First();
+                        t = selectedThreads.Where(x => x.CPUAffinity.Contains(cpus[cpu])).First();
                     }
                     catch
                     {
-                        t = isSelectedThreads.First();
+                        t = selectedThreads.First();
                     }
                     queues[cpu].Add(t);
-                    isSelectedThreads.Remove(t);
+                    selectedThreads.Remove(t);
                 }
                 cpu++;
             }
