@@ -273,10 +273,6 @@ namespace RTMultiSim
                     _ts = new TaskSet();
                 }
 
-                string fileid = filename;
-                fileid = fileid.Split('\\').Last();
-                fileid = fileid.Replace(".txt", "");
-
                 PeriodicTask t = null;
                 Schedule s = null;
                 List<Schedule> plocals = new List<Schedule>();
@@ -362,12 +358,7 @@ namespace RTMultiSim
                 _ts = new TaskSet();
             }
 
-            string fileid = filename;
-            fileid = fileid.Split('\\').Last();
-            fileid = fileid.Replace(".xml", "");
-
             List<int> temp = new List<int>();
-            List<Event> events = new List<Event>();
 
             XDocument file = XDocument.Load(filename);
 
@@ -418,7 +409,7 @@ namespace RTMultiSim
                 ExecTemp.Second = 1;
                 Exec.Add(ExecTemp);
 
-                PeriodicTask pt = new PeriodicTask(elem.id.ToString(), 0, Exec, int.Parse(elem.deadline), int.Parse(elem.period), temp[ic]);
+                PeriodicTask pt = new PeriodicTask(elem.id, 0, Exec, int.Parse(elem.deadline), int.Parse(elem.period), temp[ic]);
 
                 ic++;
                 _ts.Add(pt);
@@ -428,8 +419,8 @@ namespace RTMultiSim
             {
                 // C and P are comma lists paired by position, so P needs at least as many entries
                 // as C. For example, C="4,2" and P="1,3" gives segments (4,1) and (2,3).
-                string[] stemp1 = elem.exect.ToString().Split(',');
-                string[] stemp2 = elem.par.ToString().Split(',');
+                string[] stemp1 = elem.exect.Split(',');
+                string[] stemp2 = elem.par.Split(',');
 
                 List<Pair<int, int>> Exec = new List<Pair<int, int>>();
                 for (int k = 0; k < stemp1.Length; k++)
@@ -440,7 +431,7 @@ namespace RTMultiSim
                     Exec.Add(ExecTemp);
                 }
 
-                PeriodicTask pt = new PeriodicTask(elem.id.ToString(), 0, Exec, int.Parse(elem.deadline), int.Parse(elem.period), temp[ic]);
+                PeriodicTask pt = new PeriodicTask(elem.id, 0, Exec, int.Parse(elem.deadline), int.Parse(elem.period), temp[ic]);
 
                 ic++;
                 _ts.Add(pt);
@@ -460,15 +451,9 @@ namespace RTMultiSim
                     _ts = new TaskSet();
                 }
 
-                string fileid = filename;
-                fileid = fileid.Split('\\').Last();
-                fileid = fileid.Replace(".txt", "");
-
                 List<int> inter = new List<int>();
                 List<int> exec = new List<int>();
                 List<int> perio = new List<int>();
-                List<int> pha = new List<int>();
-                List<Event> events = new List<Event>();
                 int s;
                 Random rand = new Random();
                 Task temp=null;
@@ -522,7 +507,7 @@ namespace RTMultiSim
                 {
                     List<Pair<int, int>> Exec = new List<Pair<int, int>>();
                     Pair<int, int> PairTemp = new Pair<int, int>();
-                    PairTemp.First = Convert.ToInt32(Math.Round(exec[i] * 1.0));
+                    PairTemp.First = exec[i];
                     PairTemp.Second = 1;
                     Exec.Add(PairTemp);
 
@@ -704,7 +689,7 @@ namespace RTMultiSim
                     {
                         Event ev = new Event(cnt, "d");
                         nt.Consume.AddEvent(ev, 0);
-                        PeriodicTask prev = ((PeriodicTask)_ts.Get(_ts.Size() - 1));
+                        Task prev = _ts.Get(_ts.Size() - 1);
                         prev.Produce.AddEvent(ev, prev.Execution[0].First);
                     }
 
@@ -756,7 +741,6 @@ namespace RTMultiSim
             {
                 cores.Add(new List<double>());
                 tr = tsm.ts.Get(i);
-                double maxload = 0.0;
                 double sumload = 0.0;
 
                 for (int j = 0; j < tr.Size(); j++)

@@ -133,10 +133,8 @@ namespace RTMultiSim
         /// </summary>
         protected int lcm(int[] numbers)
         {
-            int result = 0;
-            bool found = true;
-
-            result = 1;
+            int result = 1;
+            bool found;
 
             while (true)
             {

@@ -164,7 +164,7 @@ namespace RTMultiSim
                                         }
                                         tasks.Add(tt);
                                     }
-                                    catch (Exception aa)
+                                    catch (Exception)
                                     {
 
                                     }
@@ -218,7 +218,7 @@ namespace RTMultiSim
                                     {
                                         _procNo = int.Parse(str);
                                     }
-                                    catch (Exception e)
+                                    catch (Exception)
                                     {
                                     }
                                 }

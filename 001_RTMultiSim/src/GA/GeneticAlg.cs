@@ -61,9 +61,9 @@ namespace RTMultiSim.GA
         {
             Transaction tr = null;
             TransactionNode node = null;
-            Individual c = new Individual();
+            Individual c;
             Gene g;
-            int lastCPU = -1;
+            int lastCPU;
 
             /** Generation of first individual with 2 genes per node: CPU allocation and release time. */
 
@@ -254,7 +254,6 @@ namespace RTMultiSim.GA
 
             if (_iterations > 0)
             {
-                tw = null;
                 tw = new StreamWriter(filename, true);
                 tw.WriteLine("Iteratii ramase " + _iterations.ToString() + ":");
                 for (int i = 0; i < _p.Individuals.Count; i++)
@@ -311,7 +310,6 @@ namespace RTMultiSim.GA
             {
                 // Ascending by fitness, so the first logged line has the lowest fitness.
                 _p.Sort();
-                tw = null;
                 tw = new StreamWriter(filename, true);
                 tw.WriteLine("Rezultat final:");
                 for (int i = 0; i < _p.Individuals.Count; i++)

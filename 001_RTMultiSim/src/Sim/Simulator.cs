@@ -95,7 +95,6 @@ namespace RTMultiSim.Sim
         {
             SimulationTime = time;
             LoadGenerator load = new LoadGenerator(queue, tasks);
-            ProcessQueue removedProcs = null;
             ThreadQueue scheduledThreads = null;
             
 
@@ -262,8 +261,7 @@ namespace RTMultiSim.Sim
 
                 foreach (double d in ((ClusteredScheduler)sched).GetUtilization())
                 {
-                    double diff = (double)d;
-                    cUtil += Math.Abs(diff - AvUtil) * 100;
+                    cUtil += Math.Abs(d - AvUtil) * 100;
                 }
 
 

@@ -74,7 +74,7 @@ namespace RTMultiSim.Strategies
                                                     .OrderBy(x => x.Priority)
                                                     .First();
                     }
-                    catch (System.Exception e2)
+                    catch (System.Exception)
                     {
                         // No process has a ready or running thread left to pick.
                         break;

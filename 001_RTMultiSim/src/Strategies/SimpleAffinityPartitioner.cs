@@ -48,9 +48,8 @@ namespace RTMultiSim.Strategies
                 else if (affinity.Count == 1)
                 {
                     //assign to the only proc
-                    foreach (SchedGroup s in sg)
+                    foreach (SchedGroup prTmp in sg)
                     {
-                        SchedGroup prTmp = s;
                         if (prTmp.Contains(affinity[0]))
                         {
                             prTmp.Tasks.Add(t);
@@ -70,9 +69,8 @@ namespace RTMultiSim.Strategies
                         if (_assigned)
                             break;
 
-                        foreach (SchedGroup s in sg)
+                        foreach (SchedGroup prTmp in sg)
                         {
-                            SchedGroup prTmp = s;
                             if (prTmp.Contains(cpuId))
                             {
                                 prTmp.Tasks.Add(t);

@@ -39,7 +39,6 @@ namespace RTMultiSim.Strategies
                         sel = t.OrderByDescending(x => x.Utilization).First();
 
                         s.Tasks.Add(sel);
-                        double u = s.GetUtilization();
                         t.Remove(sel);
                     }
                 } while (t.Count > 0);
