@@ -66,10 +66,9 @@ namespace TG
 
         public void Generate()
         {
-            Random rnd = _rnd;
             double totU = 0;
             int taskNo = _taskNo;
-            int C, D, p;
+            int C, p;
             double U = _U;
             List<Double> Ui = new List<Double>();
             List<Int32> PList = new List<Int32>();
@@ -82,29 +81,26 @@ namespace TG
                     Ui.Clear();
                     for (int j = 0; j < taskNo; j++)
                     {
-                        p = rnd.Next(2, 25);
+                        p = _rnd.Next(2, 25);
                         p *= 10;
                         // Retries until the least common multiple of this period with all periods
                         // already chosen stays within _LCM. Periods run 20 to 240 in steps of 10,
                         // so a limit below 20 never lets this loop end.
                         while (lcm(p, PList) > _LCM)
                         {
-                            p = rnd.Next(2, 25);
+                            p = _rnd.Next(2, 25);
                             p *= 10;
                         }
                         PList.Add(p);
                     }
                     for (int j = 0; j < taskNo; j++)
                     {
-                        double u;
-                        u = 0;
-                        u = U / (double)taskNo;
-                        Ui.Add(u);
+                        Ui.Add(U / taskNo);
                     }
                     // The largest single transfer is set to one task's equal share, in millionths:
                     // U=0.6 with 3 tasks gives 200000, so up to 0.2 moves between two tasks per
                     // step.
-                    Ui = shuffle(Ui, PList, (int)Math.Ceiling(1000000 * U / (double)taskNo), taskNo);
+                    Ui = shuffle(Ui, PList, (int)Math.Ceiling(1000000 * U / taskNo), taskNo);
                     bool run = true;
                     totU = 0;
                     for (int j = 0; j < taskNo; j++)
@@ -121,7 +117,7 @@ namespace TG
                         {
                             // Deadline equals period, giving implicit-deadline tasks.
                             _tasks.Add(new Task(C, PList.ElementAt(j), PList.ElementAt(j)));
-                            totU += (double)C / (double)PList.ElementAt(j);
+                            totU += (double)C / PList.ElementAt(j);
                         }
                     }
                     // Accepts a set only when every C is at least 1 and the total lies in (U-0.03,
@@ -147,7 +143,7 @@ namespace TG
                     reportNode.SetAttribute("C", pt.C.ToString());
                     reportNode.SetAttribute("T", pt.T.ToString());
                     reportNode.SetAttribute("D", pt.D.ToString());
-                    totU += (double)pt.C / (double)pt.D;
+                    totU += (double)pt.C / pt.D;
                 }
                 saveReport.SetAttribute("U", totU.ToString(CultureInfo.InvariantCulture));
                 // The file name repeats the set index twice; any '.' or ',' in U becomes '_' so
@@ -170,23 +166,21 @@ namespace TG
         {
             Double utU, utL, u1;
             int id1, id2;
-            // The generator's one Random, so repeated calls do not repeat a sequence.
-            Random rn = _rnd;
             // A single task has no partner to trade with and keeps its share.
             for (int id = 0; n > 1 && id < n * n * n * n; id++)
             {
-                u1 = rn.Next(1000, ur);
+                u1 = _rnd.Next(1000, ur);
                 u1 /= 1000000;
-                id1 = rn.Next(0, n);
-                id2 = rn.Next(0, n);
+                id1 = _rnd.Next(0, n);
+                id2 = _rnd.Next(0, n);
                 while (id1 == id2)
                 {
-                    id2 = rn.Next(0, n);
+                    id2 = _rnd.Next(0, n);
                 }
                 utU = u[id1] + u1;
                 utL = u[id2] - u1;
-                if (utU > (double)1 / (double)t[id1] && utU < 1
-                    && utL > (double)1 / (double)t[id2] && utL < 1)
+                if (utU > 1.0 / t[id1] && utU < 1
+                    && utL > 1.0 / t[id2] && utL < 1)
                 {
                     u[id1] = utU;
                     u[id2] = utL;
@@ -202,9 +196,8 @@ namespace TG
         /// </summary>
         protected int lcm(int n, List<int> tl)
         {
-            int id = 0;
-            bool run = true;
-            id = 1;
+            int id = 1;
+            bool run;
             while (true)
             {
                 run = true;
